@@ -1,0 +1,70 @@
+using Jalronor.PeerReview.Database.Model;
+using Jalronor.PeerReview.Database.Repositories;
+using Microsoft.AspNetCore.Mvc;
+
+namespace Jalronor.PeerReview.Controllers
+{
+    [Route("api/[controller]")]
+    [ApiController]
+    public class LoginController : ControllerBase
+    {
+        private readonly LoginRepository _repository;
+        private readonly IConfiguration _configuration;
+        public LoginController(IConfiguration configuration)
+        {
+            var connectionString = configuration.GetConnectionString("DbConnection");
+            _repository = new LoginRepository(connectionString);
+        }
+
+        [HttpPost("Add")]
+        public IActionResult AddLoginDetails(InserUsercs users)
+        {
+            var resultLogin = _repository.AddLogin(users);
+            if (resultLogin)
+            {
+                return Ok(true);
+            }
+            return BadRequest(false);
+        }
+
+        [HttpGet("ValidateLogin")]
+        public IActionResult ValidateLogin(string Username, string Password)
+        {
+            var LoginSucces = _repository.ValidateUserLogin(Username, Password);
+            if (LoginSucces == "Success")
+            {
+                return Ok(true);
+            }
+            return BadRequest(false);
+        }
+
+        [HttpPost("ValidateData")]
+        public IActionResult ValidateData(string EmailId,string Password)
+        {
+            var response = new object();
+            response = _repository.ValidateData(EmailId, Password);
+            return Ok(response);
+        }
+        [HttpPost("InsertLoginEntry")]
+        public IActionResult InsertloginEntry(string Username, string Password)
+        {
+            var resultLogin = _repository.InsertLoginEntry(Username, Password);
+            if (resultLogin)
+            {
+                return Ok(true);
+            }
+            return BadRequest(false);
+        }
+
+        [HttpGet("InsertPasswordUser")]
+        public IActionResult InsertPassword (string EmailId,string Password)
+        {
+            var insert_Result = _repository.InsertPassword(EmailId,Password);
+            if (insert_Result)
+            {
+                return Ok(true);
+            }
+            return Ok(false);
+        }
+    }
+}

@@ -1,0 +1,139 @@
+using Jalronor.PeerReview.Database.Model;
+using Microsoft.Data.SqlClient;
+using System;
+using System.Data;
+using System.Linq;
+
+namespace Jalronor.PeerReview.Database.Repositories
+{
+    public class InstitutuionRepository
+    {
+
+        private readonly string _connectionString;
+        public InstitutuionRepository(string connectionString)
+        {
+            _connectionString = connectionString;
+        }
+        public bool InsertInstitutional(Institution institution)
+        {
+            using (SqlConnection conn = new SqlConnection(_connectionString))
+            {
+                conn.Open();
+                using (SqlCommand cmd = new SqlCommand("spInsertInstitutional", conn))
+                {
+                    cmd.CommandType = CommandType.StoredProcedure;
+
+                    cmd.Parameters.AddWithValue("@UserInfoId", institution.UseInfoId);
+                    cmd.Parameters.AddWithValue("@DepartmentName", institution.DepartmentName);
+                    cmd.Parameters.AddWithValue("@InstitutionName", institution.InstitutionName);
+                    cmd.Parameters.AddWithValue("@Address", institution.Address);
+                    cmd.Parameters.AddWithValue("@State", institution.State);
+                    cmd.Parameters.AddWithValue("@City", institution.City);
+                    cmd.Parameters.AddWithValue("@Country", institution.Country);
+                    cmd.Parameters.AddWithValue("@PostalCode", institution.PostalCode);
+                    cmd.Parameters.AddWithValue("@IsCheckBox", institution.IscheckBox);
+                    try
+                    {
+                        object result = cmd.ExecuteScalar();
+                        return true;
+                    }
+                    catch (SqlException sqlEx)
+                    {
+                        return false;
+                    }
+                }
+            }
+
+        }
+
+
+        public Institution GetInstitution(int id)
+        {
+            Institution institution = new Institution();
+            using (SqlConnection conn = new SqlConnection(_connectionString))
+            {
+                using (SqlCommand cmd = new SqlCommand("spGetInstitutional", conn))
+                {
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    cmd.Parameters.AddWithValue("@Id", id);
+                    conn.Open();
+
+                    using (SqlDataReader reader = cmd.ExecuteReader())
+                    {
+
+                        while (reader.Read())
+                        {
+                            // Map the data from the data reader to the Institution object
+                            institution.DepartmentName = Convert.ToString(reader["DepartmentName"] != DBNull.Value ? reader["DepartmentName"].ToString() : null);
+                            institution.InstitutionName = Convert.ToString(reader["InstitutionName"] != DBNull.Value ? reader["InstitutionName"].ToString() : null);
+                            institution.Address = Convert.ToString(reader["Address"] != DBNull.Value ? reader["Address"].ToString() : null);
+                            institution.State = Convert.ToString(reader["State"] != DBNull.Value ? reader["State"].ToString() : null);
+                            institution.City = Convert.ToString(reader["City"] != DBNull.Value ? reader["City"].ToString() : null);
+                            institution.Country = Convert.ToString(reader["Country"] != DBNull.Value ? reader["Country"].ToString() : null);
+                            institution.PostalCode = Convert.ToString(reader["PostalCode"] != DBNull.Value ? reader["PostalCode"].ToString() : null);
+                            institution.IscheckBox = Convert.ToBoolean(reader["IsCheckBox"] == DBNull.Value ? false : reader["IsCheckBox"]);
+
+                        }
+                    }
+
+                }
+            }
+
+            return institution; 
+        }
+
+
+        public bool updateInstituionalCheck(int userinfoId, bool status)
+        {
+            using (SqlConnection conn = new SqlConnection(_connectionString))
+            {
+                conn.Open();
+                using (SqlCommand cmd = new SqlCommand("spIsInstitutionCheck", conn))
+                {
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    cmd.Parameters.AddWithValue("@UserInfo", userinfoId);
+                    cmd.Parameters.AddWithValue("@Status", status);
+                    try
+                    {
+                        cmd.ExecuteNonQuery();
+                        return true;
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                        return false;
+                    }
+                }
+            }
+        }
+
+
+        public bool getCheckBocstatus(int userinfo)
+        {
+            bool status = false;
+            using (SqlConnection conn = new SqlConnection(_connectionString))
+            {
+                conn.Open();
+                using (SqlCommand cmd = new SqlCommand("spGetInstitutionalCheckbox", conn))
+                {
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    cmd.Parameters.AddWithValue("@Userinfo", userinfo);
+                    SqlDataReader reader = cmd.ExecuteReader();
+
+                    while (reader.Read())
+                    {
+                        status = Convert.ToBoolean(reader["IsCheckBox"] == DBNull.Value ? false : reader["IsCheckBox"]);
+                    }
+
+                    if (status == true)
+                    {
+                        return true;
+                    }
+
+                    return false;
+                }
+            }
+
+        }
+    }
+}

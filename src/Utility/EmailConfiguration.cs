@@ -1,0 +1,27 @@
+using Microsoft.Extensions.Configuration;
+namespace Jalronor.PeerReview.Utility
+{
+    public class EmailConfiguration
+    {
+        private static readonly IConfiguration _config = new ConfigurationBuilder().AddJsonFile("appsettings.json", false, true).Build();
+
+        public static string PeerReviewPath
+        {
+            get
+            {
+               
+                return _config["EmailSettings:PeerReviewPath"];
+            }
+        }
+
+        public static string PeerReviewSubmit
+        {
+            get
+            {
+
+                return _config["EmailSettings:PeerReviewSubmit"];
+            }
+        }
+    }
+
+}
