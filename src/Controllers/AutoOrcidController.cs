@@ -27,7 +27,7 @@ namespace Jalronor.PeerReview.Controllers
 
             return Ok(false);
         }
-        [HttpGet("GetManualScript ")]
+        [HttpGet("GetManualScript")]
         public IActionResult GetAutoManulData(string OrcidId)
         {
             var userinfoResult = _repository.GetWorksByOrcid(OrcidId);
@@ -38,7 +38,7 @@ namespace Jalronor.PeerReview.Controllers
 
             return Ok(false);
         }
-        [HttpGet("GetBook ")]
+        [HttpGet("GetBook")]
         public IActionResult GetBookData(string OrcidId)
         {
             var userinfoResult = _repository.GetBookByOrcid(OrcidId);

@@ -87,9 +87,7 @@ namespace Jalronor.PeerReview.Database.Repositories
                     var reader = command.ExecuteReader();
                     while (reader.Read())
                     {
-                        // A NULL DOI becomes a one-element list holding an empty string, not an
-                        // empty list as for the other list columns.
-                        publication.DOI = Convert.ToString(reader["DOI"] == DBNull.Value ? string.Empty : reader["DOI"]).ToString().Split(',').ToList();
+                        publication.DOI = reader["DOI"] == DBNull.Value ? new List<string>() : reader["DOI"].ToString().Split(',').ToList();
                         publication.Experties = reader["Experties"] == DBNull.Value ? new List<string>() : reader["Experties"].ToString().Split(',').ToList();
                         // NULL ArticleNo reads as 0, which cannot be told apart from a stored
                         // zero.
