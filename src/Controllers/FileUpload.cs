@@ -95,5 +95,20 @@ namespace Jalronor.PeerReview.Controllers
 
             return Ok(fileList); // Return the list of file information as an HTTP response
         }
+
+        // Method to return one file from the user's folder (the Url that listFiles hands out)
+        [HttpGet("getFile")]
+        public IActionResult GetUserFile(int userId, string fileName)
+        {
+            // Use only the name part, so the file comes from the user's folder
+            string filePath = Path.GetFullPath(Path.Combine(BasePath, userId.ToString(), Path.GetFileName(fileName ?? string.Empty)));
+
+            if (!System.IO.File.Exists(filePath))
+            {
+                return NotFound("File not found.");
+            }
+
+            return PhysicalFile(filePath, "application/octet-stream", Path.GetFileName(filePath));
+        }
     }
 }
