@@ -22,6 +22,22 @@ namespace Jalronor.PeerReview.Utility
                 return _config["EmailSettings:PeerReviewSubmit"];
             }
         }
+
+        public static string TemplatePath
+        {
+            get
+            {
+                return _config["EmailSettings:TemplatePath"];
+            }
+        }
+
+        public static string SmtpHost
+        {
+            get
+            {
+                return _config["EmailSettings:SmtpHost"];
+            }
+        }
     }
 
 }

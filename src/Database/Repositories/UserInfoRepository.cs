@@ -150,7 +150,7 @@ namespace Jalronor.PeerReview.Database.Repositories
         {
             var from = new MailAddress("noreply@peerreview.example", "JalroNor Team");
             var to = new MailAddress(emailId, firstName);
-            string filePath = "/home/jalronor/email-Template/UserManagementPasswordReset.html";
+            string filePath = EmailConfiguration.TemplatePath;
             string body;
             try
             {
@@ -168,7 +168,7 @@ namespace Jalronor.PeerReview.Database.Repositories
 
             var smtp = new SmtpClient
             {
-                Host = "smtp.office365.com",
+                Host = EmailConfiguration.SmtpHost,
                 Port = 587,
                 EnableSsl = true,
                 UseDefaultCredentials = false,
