@@ -35,7 +35,10 @@ if [ ! -f "$stubs/cert/localhost.crt" ]; then
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost" \
         -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" \
         -keyout "$stubs/cert/localhost.key" -out "$stubs/cert/localhost.crt" 2>/dev/null
-    cp "$stubs/cert/localhost.crt" /usr/local/share/ca-certificates/peerreview-stub-localhost.crt
+fi
+trusted=/usr/local/share/ca-certificates/peerreview-stub-localhost.crt
+if ! cmp -s "$stubs/cert/localhost.crt" "$trusted"; then
+    cp "$stubs/cert/localhost.crt" "$trusted"
     update-ca-certificates >/dev/null
 fi
 

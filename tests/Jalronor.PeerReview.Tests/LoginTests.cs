@@ -21,6 +21,18 @@ public class LoginTests
     }
 
     [Fact]
+    public async Task SettingThePasswordAgainReplacesTheOldOne()
+    {
+        var email = Api.Unique("reset") + "@example.org";
+        await Api.GetJsonAsync($"/api/Login/InsertPasswordUser?EmailId={email}&Password=first");
+
+        Assert.True((await Api.GetJsonAsync($"/api/Login/InsertPasswordUser?EmailId={email}&Password=second")).GetBoolean());
+
+        Assert.True((await Api.GetJsonAsync($"/api/Login/ValidateLogin?Username={email}&Password=second")).GetBoolean());
+        Assert.False((await Api.Client.GetAsync($"/api/Login/ValidateLogin?Username={email}&Password=first")).IsSuccessStatusCode);
+    }
+
+    [Fact]
     public async Task AddCreatesALoginOncePerEmail()
     {
         var login = new InserUsercs { EmailId = Api.Unique("add") + "@example.org", Password = "pw" };

@@ -26,6 +26,19 @@ public class ProfileTests
     }
 
     [Fact]
+    public async Task InsertInstitutionAgainUpdatesThatUsersInstitution()
+    {
+        var institution = new Institution { UseInfoId = Api.UniqueId(), InstitutionName = "NTNU", City = "Trondheim" };
+        await Api.PostJsonAsync("/insertInstitution", institution);
+        institution.City = "Gjøvik";
+
+        Assert.True((await Api.PostJsonAsync("/insertInstitution", institution)).GetBoolean());
+
+        var stored = await Api.Client.GetFromJsonAsync<Institution>($"/getInstitution?id={institution.UseInfoId}");
+        Assert.Equal(("NTNU", "Gjøvik"), (stored!.InstitutionName, stored.City));
+    }
+
+    [Fact]
     public async Task TheCheckBoxCallsSetAndReadIsCheckBox()
     {
         var institution = new Institution { UseInfoId = Api.UniqueId(), InstitutionName = "NTNU", IscheckBox = false };

@@ -58,16 +58,18 @@ public class UserInfoTests
             mail.BodyParts.Where(p => p.ContentType.MimeType == "image/png").Select(p => p.ContentId).Order());
     }
 
+    private static BasicUserInfo Profile() => new BasicUserInfo
+    {
+        Title = "Prof", FirstName = "Alan", LastName = "Turing", MobileNo = "5550101",
+        EmailId = Api.Unique("alan") + "@example.org", AccademicDegree = "PhD", AlternateEmail = "alt@example.org",
+        Gender = "M", BirthYear = 1912, CareerStage = "Senior", PrimaryResearchTopic = new List<string> { "Logic,Computing" },
+        OrcidId = "0000-0001", ScopusId = "S1", WebOfScienceId = "W1", GoogleScholerId = "G1"
+    };
+
     [Fact]
     public async Task AddBasicUserThenGetGivesTheProfileBack()
     {
-        var info = new BasicUserInfo
-        {
-            Title = "Prof", FirstName = "Alan", LastName = "Turing", MobileNo = "5550101",
-            EmailId = Api.Unique("alan") + "@example.org", AccademicDegree = "PhD", AlternateEmail = "alt@example.org",
-            Gender = "M", BirthYear = 1912, CareerStage = "Senior", PrimaryResearchTopic = new List<string> { "Logic,Computing" },
-            OrcidId = "0000-0001", ScopusId = "S1", WebOfScienceId = "W1", GoogleScholerId = "G1"
-        };
+        var info = Profile();
 
         Assert.True((await Api.PostJsonAsync("/api/UserInfo/AddBasicUser", info)).GetBoolean());
         var stored = await Api.Client.GetFromJsonAsync<BasicUserInfo>($"/api/UserInfo/GetbasucUserInfo?EmailId={info.EmailId}");
@@ -77,5 +79,18 @@ public class UserInfoTests
              stored.AlternateEmail, stored.Gender, stored.BirthYear, stored.CareerStage));
         Assert.Equal(new[] { "Logic", "Computing" }, stored.PrimaryResearchTopic);
         Assert.Equal(("0000-0001", "S1", "W1", "G1"), (stored.OrcidId, stored.ScopusId, stored.WebOfScienceId, stored.GoogleScholerId));
+    }
+
+    [Fact]
+    public async Task AddBasicUserAgainUpdatesThatEmailsProfile()
+    {
+        var info = Profile();
+        await Api.PostJsonAsync("/api/UserInfo/AddBasicUser", info);
+        info.CareerStage = "Emeritus";
+
+        Assert.True((await Api.PostJsonAsync("/api/UserInfo/AddBasicUser", info)).GetBoolean());
+
+        var stored = await Api.Client.GetFromJsonAsync<BasicUserInfo>($"/api/UserInfo/GetbasucUserInfo?EmailId={info.EmailId}");
+        Assert.Equal("Emeritus", stored!.CareerStage);
     }
 }
