@@ -89,7 +89,7 @@ namespace Jalronor.PeerReview.Controllers
                                      .Select(f => new
                                      {
                                          FileName = Path.GetFileName(f),
-                                         Url = $"getFile?userId={userId}&fileName={Path.GetFileName(f)}"
+                                         Url = $"getFile?userId={userId}&fileName={Uri.EscapeDataString(Path.GetFileName(f))}"
                                      })
                                      .ToList(); // Return list of files with URLs
 

@@ -27,8 +27,8 @@ namespace Jalronor.PeerReview.Controllers
             return BadRequest(false);
         }
 
-        [HttpGet("ValidateLogin")]
-        public IActionResult ValidateLogin(string Username, string Password)
+        [HttpPost("ValidateLogin")]
+        public IActionResult ValidateLogin(string Username, [FromForm] string Password)
         {
             var LoginSucces = _repository.ValidateUserLogin(Username, Password);
             if (LoginSucces == "Success")
@@ -39,14 +39,14 @@ namespace Jalronor.PeerReview.Controllers
         }
 
         [HttpPost("ValidateData")]
-        public IActionResult ValidateData(string EmailId,string Password)
+        public IActionResult ValidateData(string EmailId, [FromForm] string Password)
         {
             var response = new object();
             response = _repository.ValidateData(EmailId, Password);
             return Ok(response);
         }
         [HttpPost("InsertLoginEntry")]
-        public IActionResult InsertloginEntry(string Username, string Password)
+        public IActionResult InsertloginEntry(string Username, [FromForm] string Password)
         {
             var resultLogin = _repository.InsertLoginEntry(Username, Password);
             if (resultLogin)
@@ -56,8 +56,8 @@ namespace Jalronor.PeerReview.Controllers
             return BadRequest(false);
         }
 
-        [HttpGet("InsertPasswordUser")]
-        public IActionResult InsertPassword (string EmailId,string Password)
+        [HttpPost("InsertPasswordUser")]
+        public IActionResult InsertPassword (string EmailId, [FromForm] string Password)
         {
             var insert_Result = _repository.InsertPassword(EmailId,Password);
             if (insert_Result)

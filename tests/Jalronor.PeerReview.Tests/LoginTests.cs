@@ -7,15 +7,19 @@ namespace Jalronor.PeerReview.Tests;
 
 public class LoginTests
 {
+    // The password goes in the form body, never in the URL.
+    private static Task<HttpResponseMessage> PostPasswordAsync(string url, string password) =>
+        Api.Client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { ["Password"] = password }));
+
     [Fact]
     public async Task APasswordSetByMailValidatesOnlyWithThatPassword()
     {
         var email = Api.Unique("login") + "@example.org";
 
-        Assert.True((await Api.GetJsonAsync($"/api/Login/InsertPasswordUser?EmailId={email}&Password=s3cret")).GetBoolean());
+        Assert.True(await (await PostPasswordAsync($"/api/Login/InsertPasswordUser?EmailId={email}", "s3cret")).Content.ReadFromJsonAsync<bool>());
 
-        Assert.True((await Api.GetJsonAsync($"/api/Login/ValidateLogin?Username={email}&Password=s3cret")).GetBoolean());
-        var wrong = await Api.Client.GetAsync($"/api/Login/ValidateLogin?Username={email}&Password=other");
+        Assert.True(await (await PostPasswordAsync($"/api/Login/ValidateLogin?Username={email}", "s3cret")).Content.ReadFromJsonAsync<bool>());
+        var wrong = await PostPasswordAsync($"/api/Login/ValidateLogin?Username={email}", "other");
         Assert.Equal(HttpStatusCode.BadRequest, wrong.StatusCode);
         Assert.False(await wrong.Content.ReadFromJsonAsync<bool>());
     }
@@ -24,12 +28,12 @@ public class LoginTests
     public async Task SettingThePasswordAgainReplacesTheOldOne()
     {
         var email = Api.Unique("reset") + "@example.org";
-        await Api.GetJsonAsync($"/api/Login/InsertPasswordUser?EmailId={email}&Password=first");
+        await PostPasswordAsync($"/api/Login/InsertPasswordUser?EmailId={email}", "first");
 
-        Assert.True((await Api.GetJsonAsync($"/api/Login/InsertPasswordUser?EmailId={email}&Password=second")).GetBoolean());
+        Assert.True(await (await PostPasswordAsync($"/api/Login/InsertPasswordUser?EmailId={email}", "second")).Content.ReadFromJsonAsync<bool>());
 
-        Assert.True((await Api.GetJsonAsync($"/api/Login/ValidateLogin?Username={email}&Password=second")).GetBoolean());
-        Assert.False((await Api.Client.GetAsync($"/api/Login/ValidateLogin?Username={email}&Password=first")).IsSuccessStatusCode);
+        Assert.True(await (await PostPasswordAsync($"/api/Login/ValidateLogin?Username={email}", "second")).Content.ReadFromJsonAsync<bool>());
+        Assert.False((await PostPasswordAsync($"/api/Login/ValidateLogin?Username={email}", "first")).IsSuccessStatusCode);
     }
 
     [Fact]
@@ -53,9 +57,9 @@ public class LoginTests
         var profileOnly = UserInfoTests.NewUser("Grace");
         await Api.PostJsonAsync("/api/UserInfo/insert", profileOnly);
 
-        var none = await Api.Client.PostAsync($"/api/Login/ValidateData?EmailId={unknown}&Password=pw", null);
-        var match = await Api.Client.PostAsync($"/api/Login/ValidateData?EmailId={withLogin.EmailId}&Password=pw", null);
-        var data = await Api.Client.PostAsync($"/api/Login/ValidateData?EmailId={profileOnly.Email}&Password=pw", null);
+        var none = await PostPasswordAsync($"/api/Login/ValidateData?EmailId={unknown}", "pw");
+        var match = await PostPasswordAsync($"/api/Login/ValidateData?EmailId={withLogin.EmailId}", "pw");
+        var data = await PostPasswordAsync($"/api/Login/ValidateData?EmailId={profileOnly.Email}", "pw");
 
         Assert.False(await none.Content.ReadFromJsonAsync<bool>());
         Assert.True(await match.Content.ReadFromJsonAsync<bool>());
@@ -70,8 +74,8 @@ public class LoginTests
         var login = new InserUsercs { EmailId = Api.Unique("entry") + "@example.org", Password = "pw" };
         await Api.PostJsonAsync("/api/Login/Add", login);
 
-        var right = await Api.Client.PostAsync($"/api/Login/InsertLoginEntry?Username={login.EmailId}&Password=pw", null);
-        var wrong = await Api.Client.PostAsync($"/api/Login/InsertLoginEntry?Username={login.EmailId}&Password=bad", null);
+        var right = await PostPasswordAsync($"/api/Login/InsertLoginEntry?Username={login.EmailId}", "pw");
+        var wrong = await PostPasswordAsync($"/api/Login/InsertLoginEntry?Username={login.EmailId}", "bad");
 
         Assert.True(await right.Content.ReadFromJsonAsync<bool>());
         Assert.Equal(HttpStatusCode.BadRequest, wrong.StatusCode);

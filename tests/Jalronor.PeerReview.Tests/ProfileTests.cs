@@ -56,8 +56,8 @@ public class ProfileTests
     {
         var publication = new Publication
         {
-            UserInfoID = Api.UniqueId(), Experties = new List<string> { "Optics,Lasers" }, ArticleNo = 12,
-            RejectedPublisher = new List<string> { "Acme" }, RejectedJournal = new List<string>(), MeshKeyWord = new List<string> { "Light" },
+            UserInfoID = Api.UniqueId(), Experties = new List<string> { "Optics", "Lasers" }, ArticleNo = 12,
+            RejectedPublisher = new List<string> { "Acme", "Initech" }, RejectedJournal = new List<string>(), MeshKeyWord = new List<string> { "Light" },
             IsAffiliated = true, ExperienceIn = "10", JournalName = "Optica", TurnaroundTime = "2 weeks", Frequency = "Monthly",
             Interest = "High", IsSummaryReceive = true, ReviewType = "Double blind", Iscoreviewing = true, IsReward = "Yes"
         };
@@ -67,7 +67,7 @@ public class ProfileTests
 
         Assert.Empty(stored!.DOI);
         Assert.Equal(new[] { "Optics", "Lasers" }, stored.Experties);
-        Assert.Equal(new[] { "Acme" }, stored.RejectedPublisher);
+        Assert.Equal(new[] { "Acme", "Initech" }, stored.RejectedPublisher);
         Assert.Empty(stored.RejectedJournal);
         Assert.Equal(new[] { "Light" }, stored.MeshKeyWord);
         Assert.Equal((12, true, "10", "Optica", "2 weeks", "Monthly", "High", true, "Double blind", true, "Yes"),

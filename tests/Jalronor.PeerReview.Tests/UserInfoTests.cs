@@ -62,7 +62,7 @@ public class UserInfoTests
     {
         Title = "Prof", FirstName = "Alan", LastName = "Turing", MobileNo = "5550101",
         EmailId = Api.Unique("alan") + "@example.org", AccademicDegree = "PhD", AlternateEmail = "alt@example.org",
-        Gender = "M", BirthYear = 1912, CareerStage = "Senior", PrimaryResearchTopic = new List<string> { "Logic,Computing" },
+        Gender = "M", BirthYear = 1912, CareerStage = "Senior", PrimaryResearchTopic = new List<string> { "Logic", "Computing" },
         OrcidId = "0000-0001", ScopusId = "S1", WebOfScienceId = "W1", GoogleScholerId = "G1"
     };
 

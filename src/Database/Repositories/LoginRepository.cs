@@ -42,7 +42,7 @@ namespace Jalronor.PeerReview.Database.Repositories
 
                     try
                     {
-                        cmd.ExecuteNonQuery();
+                        reader.Close();
                         return true;
                     }
                     catch (Exception)

@@ -191,7 +191,7 @@ namespace Jalronor.PeerReview.Database.Repositories
                             EditorialOfficeEmail = Convert.ToString(dr["EditorialOfficeEmail"] == DBNull.Value ? string.Empty : dr["EditorialOfficeEmail"]),
                             HandlingEditorName = Convert.ToString(dr["HandlingEditorName"] == DBNull.Value ? string.Empty : dr["HandlingEditorName"]),
                             HandlingEditorEmail = Convert.ToString(dr["HandlingEditorEmail"] == DBNull.Value ? string.Empty : dr["HandlingEditorEmail"]),
-                            PublicationDOI = Convert.ToString(dr["PublicationDOI"] == DBNull.Value ? 0 : dr["PublicationDOI"])
+                            PublicationDOI = Convert.ToString(dr["PublicationDOI"] == DBNull.Value ? string.Empty : dr["PublicationDOI"])
                         });
                     }
                 }
@@ -215,8 +215,7 @@ namespace Jalronor.PeerReview.Database.Repositories
                     SqlDataReader dr = cmd.ExecuteReader();
                     while (dr.Read())
                     {
-                        // Same NULL handling as the book list: a NULL DateReview throws, and a
-                        // NULL PublicationDOI becomes "0".
+                        // Same NULL handling as the book list: a NULL DateReview throws.
                         ManuscriptReview manuscriptReview = new ManuscriptReview
                         {
                             Id = Convert.ToInt32(dr["Id"] == DBNull.Value ? 0 : dr["Id"]),
@@ -228,7 +227,7 @@ namespace Jalronor.PeerReview.Database.Repositories
                             EditorialOfficeEmail = Convert.ToString(dr["EditorialOfficeEmail"] == DBNull.Value ? string.Empty : dr["EditorialOfficeEmail"]),
                             HandlingEditorName = Convert.ToString(dr["HandlingEditorName"] == DBNull.Value ? string.Empty : dr["HandlingEditorName"]),
                             HandlingEditorEmail = Convert.ToString(dr["HandlingEditorEmail"] == DBNull.Value ? string.Empty : dr["HandlingEditorEmail"]),
-                            PublicationDOI = Convert.ToString(dr["PublicationDOI"] == DBNull.Value ? 0 : dr["PublicationDOI"])
+                            PublicationDOI = Convert.ToString(dr["PublicationDOI"] == DBNull.Value ? string.Empty : dr["PublicationDOI"])
                         };
                         manuscriptReviews.Add(manuscriptReview);
                     }

@@ -32,17 +32,15 @@ namespace Jalronor.PeerReview.Database.Repositories
                 {
                     command.CommandType = System.Data.CommandType.StoredProcedure;
                     command.Parameters.AddWithValue("@UserInfoID", publication.UserInfoID);
-                    // Only the first DOI is stored; further entries in the list are dropped, and a
-                    // null or empty list becomes SQL NULL.
-                    command.Parameters.AddWithValue("@DOI", publication.DOI != null && publication.DOI.Any() ? publication.DOI.FirstOrDefault().ToString() : DBNull.Value);
-                    // The list columns here keep only their first element, while GetPublication
-                    // splits the stored text on commas, so a comma-joined first element
-                    // round-trips as several entries.
-                    command.Parameters.AddWithValue("@Experties", publication.Experties != null && publication.Experties.Any() ? publication.Experties.FirstOrDefault().ToString() : DBNull.Value);
+                    // The list columns are stored comma-joined, as GetPublication splits them on
+                    // commas (so an entry holding a comma comes back as several); a null or empty
+                    // list becomes SQL NULL.
+                    command.Parameters.AddWithValue("@DOI", publication.DOI != null && publication.DOI.Any() ? string.Join(",", publication.DOI) : DBNull.Value);
+                    command.Parameters.AddWithValue("@Experties", publication.Experties != null && publication.Experties.Any() ? string.Join(",", publication.Experties) : DBNull.Value);
                     command.Parameters.AddWithValue("@ArticleNo", publication.ArticleNo);
-                    command.Parameters.AddWithValue("@RejectedPublisher", publication.RejectedPublisher != null && publication.RejectedPublisher.Any() ? publication.RejectedPublisher.FirstOrDefault().ToString() : DBNull.Value);
-                    command.Parameters.AddWithValue("@RejectedJournal", publication.RejectedJournal != null && publication.RejectedJournal.Any() ? publication.RejectedJournal.FirstOrDefault().ToString() : DBNull.Value);
-                    command.Parameters.AddWithValue("@MeshKeyWord", publication.MeshKeyWord != null && publication.MeshKeyWord.Any() ? publication.MeshKeyWord.FirstOrDefault().ToString() : DBNull.Value);
+                    command.Parameters.AddWithValue("@RejectedPublisher", publication.RejectedPublisher != null && publication.RejectedPublisher.Any() ? string.Join(",", publication.RejectedPublisher) : DBNull.Value);
+                    command.Parameters.AddWithValue("@RejectedJournal", publication.RejectedJournal != null && publication.RejectedJournal.Any() ? string.Join(",", publication.RejectedJournal) : DBNull.Value);
+                    command.Parameters.AddWithValue("@MeshKeyWord", publication.MeshKeyWord != null && publication.MeshKeyWord.Any() ? string.Join(",", publication.MeshKeyWord) : DBNull.Value);
                     command.Parameters.AddWithValue("@IsAffiliated", publication.IsAffiliated);
                     command.Parameters.AddWithValue("@ExperienceIn", publication.ExperienceIn);
                     command.Parameters.AddWithValue("@JournalName", publication.JournalName);

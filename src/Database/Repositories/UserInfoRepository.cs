@@ -90,7 +90,7 @@ namespace Jalronor.PeerReview.Database.Repositories
                     command.Parameters.AddWithValue("@Gender", info.Gender);
                     command.Parameters.AddWithValue("@BirthYear", info.BirthYear);
                     command.Parameters.AddWithValue("@CareerStage", info.CareerStage);
-                    command.Parameters.AddWithValue("@PrimaryResearchTopic", info.PrimaryResearchTopic != null && info.PrimaryResearchTopic.Any() && info.PrimaryResearchTopic.FirstOrDefault() != null ? info.PrimaryResearchTopic.FirstOrDefault().ToString() : DBNull.Value);
+                    command.Parameters.AddWithValue("@PrimaryResearchTopic", info.PrimaryResearchTopic != null && info.PrimaryResearchTopic.Any() && info.PrimaryResearchTopic.FirstOrDefault() != null ? string.Join(",", info.PrimaryResearchTopic) : DBNull.Value);
                     command.Parameters.AddWithValue("@OrcidId", info.OrcidId);
                     command.Parameters.AddWithValue("@ScopusId", info.ScopusId);
                     command.Parameters.AddWithValue("@WebOfScienceId", info.WebOfScienceId);
@@ -166,7 +166,7 @@ namespace Jalronor.PeerReview.Database.Repositories
                 return;
             }
 
-            var smtp = new SmtpClient
+            using var smtp = new SmtpClient
             {
                 Host = EmailConfiguration.SmtpHost,
                 Port = 587,
