@@ -3,8 +3,7 @@ using System.Collections.Generic;
 namespace Jalronor.PeerReview.Database.Model
 {
     /// <summary>
-    /// Reviewer preferences; list fields are written as their first element and read back split on
-    /// commas.
+    /// Reviewer preferences; list fields are stored comma-joined and read back split on commas.
     /// </summary>
     public class Publication
     {
