@@ -17,7 +17,7 @@ namespace Jalronor.PeerReview.Controllers
         }
 
         [HttpPost("Add")]
-        public IActionResult AddLoginDetails(InserUsercs users)
+        public IActionResult AddLoginDetails(InsertUser users)
         {
             var resultLogin = _repository.AddLogin(users);
             if (resultLogin)

@@ -39,7 +39,7 @@ public class LoginTests
     [Fact]
     public async Task AddCreatesALoginOncePerEmail()
     {
-        var login = new InserUsercs { EmailId = Api.Unique("add") + "@example.org", Password = "pw" };
+        var login = new InsertUser { EmailId = Api.Unique("add") + "@example.org", Password = "pw" };
 
         Assert.True((await Api.PostJsonAsync("/api/Login/Add", login)).GetBoolean());
         var again = await Api.Client.PostAsJsonAsync("/api/Login/Add", login);
@@ -52,7 +52,7 @@ public class LoginTests
     public async Task ValidateDataTellsUnknownMatchingAndProfileWithoutPasswordApart()
     {
         var unknown = Api.Unique("nobody") + "@example.org";
-        var withLogin = new InserUsercs { EmailId = Api.Unique("known") + "@example.org", Password = "pw" };
+        var withLogin = new InsertUser { EmailId = Api.Unique("known") + "@example.org", Password = "pw" };
         await Api.PostJsonAsync("/api/Login/Add", withLogin);
         var profileOnly = UserInfoTests.NewUser("Grace");
         await Api.PostJsonAsync("/api/UserInfo/insert", profileOnly);
@@ -71,7 +71,7 @@ public class LoginTests
     [Fact]
     public async Task InsertLoginEntryNeedsTheRightPassword()
     {
-        var login = new InserUsercs { EmailId = Api.Unique("entry") + "@example.org", Password = "pw" };
+        var login = new InsertUser { EmailId = Api.Unique("entry") + "@example.org", Password = "pw" };
         await Api.PostJsonAsync("/api/Login/Add", login);
 
         var right = await PostPasswordAsync($"/api/Login/InsertLoginEntry?Username={login.EmailId}", "pw");

@@ -15,7 +15,7 @@ namespace Jalronor.PeerReview.Database.Repositories
         }
 
 
-        public bool AddLogin(InserUsercs users)
+        public bool AddLogin(InsertUser users)
         {
             int id = 0;
             using (SqlConnection conn = new SqlConnection(_connectionString))
