@@ -6,12 +6,12 @@ namespace Jalronor.PeerReview.Controllers
 {
     public class InstitutionController : Controller
     {
-        private readonly InstitutuionRepository _institutionalRepository;
+        private readonly InstitutionRepository _institutionalRepository;
 
         public InstitutionController(IConfiguration configuration)
         {
             var connectionString = configuration.GetConnectionString("DbConnection");
-            _institutionalRepository = new InstitutuionRepository(connectionString);
+            _institutionalRepository = new InstitutionRepository(connectionString);
         }
         [HttpPost("insertInstitution")]
         public IActionResult InsertInstitutional([FromBody] Institution institutionDto)

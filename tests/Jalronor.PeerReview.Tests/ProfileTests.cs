@@ -43,12 +43,12 @@ public class ProfileTests
     {
         var institution = new Institution { UseInfoId = Api.UniqueId(), InstitutionName = "NTNU", IscheckBox = false };
         await Api.PostJsonAsync("/insertInstitution", institution);
-        var repository = new InstitutuionRepository(Api.ConnectionString);
+        var repository = new InstitutionRepository(Api.ConnectionString);
 
-        Assert.True(repository.updateInstituionalCheck(institution.UseInfoId, true));
-        Assert.True(repository.getCheckBocstatus(institution.UseInfoId));
-        Assert.True(repository.updateInstituionalCheck(institution.UseInfoId, false));
-        Assert.False(repository.getCheckBocstatus(institution.UseInfoId));
+        Assert.True(repository.UpdateInstitutionalCheck(institution.UseInfoId, true));
+        Assert.True(repository.GetCheckBoxStatus(institution.UseInfoId));
+        Assert.True(repository.UpdateInstitutionalCheck(institution.UseInfoId, false));
+        Assert.False(repository.GetCheckBoxStatus(institution.UseInfoId));
     }
 
     [Fact]

@@ -6,11 +6,11 @@ using System.Linq;
 
 namespace Jalronor.PeerReview.Database.Repositories
 {
-    public class InstitutuionRepository
+    public class InstitutionRepository
     {
 
         private readonly string _connectionString;
-        public InstitutuionRepository(string connectionString)
+        public InstitutionRepository(string connectionString)
         {
             _connectionString = connectionString;
         }
@@ -83,7 +83,7 @@ namespace Jalronor.PeerReview.Database.Repositories
         }
 
 
-        public bool updateInstituionalCheck(int userinfoId, bool status)
+        public bool UpdateInstitutionalCheck(int userinfoId, bool status)
         {
             using (SqlConnection conn = new SqlConnection(_connectionString))
             {
@@ -108,7 +108,7 @@ namespace Jalronor.PeerReview.Database.Repositories
         }
 
 
-        public bool getCheckBocstatus(int userinfo)
+        public bool GetCheckBoxStatus(int userinfo)
         {
             bool status = false;
             using (SqlConnection conn = new SqlConnection(_connectionString))
