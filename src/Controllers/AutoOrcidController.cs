@@ -28,7 +28,7 @@ namespace Jalronor.PeerReview.Controllers
             return Ok(false);
         }
         [HttpGet("GetManualScript")]
-        public IActionResult GetAutoManulData(string OrcidId)
+        public IActionResult GetAutoManualData(string OrcidId)
         {
             var userinfoResult = _repository.GetWorksByOrcid(OrcidId);
             if (!string.IsNullOrEmpty(OrcidId))

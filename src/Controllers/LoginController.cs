@@ -30,8 +30,8 @@ namespace Jalronor.PeerReview.Controllers
         [HttpPost("ValidateLogin")]
         public IActionResult ValidateLogin(string Username, [FromForm] string Password)
         {
-            var LoginSucces = _repository.ValidateUserLogin(Username, Password);
-            if (LoginSucces == "Success")
+            var LoginSuccess = _repository.ValidateUserLogin(Username, Password);
+            if (LoginSuccess == "Success")
             {
                 return Ok(true);
             }

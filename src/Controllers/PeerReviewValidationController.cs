@@ -29,12 +29,12 @@ namespace Jalronor.PeerReview.Controllers
         [HttpPost("AddManuscriptReviewInfo")]
         public IActionResult AddManuscriptReviewInfo([FromBody] ManuscriptReview manuscriptReview)
         {
-            var resultManulScript = _repository.InsertManuscriptReviewInfo(manuscriptReview);
-            if (resultManulScript == "Duplicate")
+            var resultManuscript = _repository.InsertManuscriptReviewInfo(manuscriptReview);
+            if (resultManuscript == "Duplicate")
             {
                 return Ok("Duplicate ManulaScript");
             }
-            if (resultManulScript == "true")
+            if (resultManuscript == "true")
             {
                 return Ok("true");
             }
@@ -71,10 +71,10 @@ namespace Jalronor.PeerReview.Controllers
         }
 
         [HttpDelete("DeleteManulCript")]
-        public IActionResult DeleteManualscript(string journal)
+        public IActionResult DeleteManuscript(string journal)
         {
-            var resultManulScript = _repository.DeleteManulScript(journal);
-            if (resultManulScript)
+            var resultManuscript = _repository.DeleteManuscript(journal);
+            if (resultManuscript)
             {
                 return Ok(true);
             }
@@ -82,10 +82,10 @@ namespace Jalronor.PeerReview.Controllers
         }
 
         [HttpDelete("Deleteconfrence")]
-        public IActionResult DeleteConfrence(string ManuaScriptId, string Confrence)
+        public IActionResult DeleteConference(string ManuaScriptId, string Confrence)
         {
-            var resultConfrence = _repository.DeleteConfrence(ManuaScriptId,Confrence);
-            if (resultConfrence)
+            var resultConference = _repository.DeleteConference(ManuaScriptId,Confrence);
+            if (resultConference)
             {
                 return Ok(true);
             }

@@ -279,7 +279,7 @@ namespace Jalronor.PeerReview.Database.Repositories
         /// Deletes manuscript reviews that match the journal name alone, so every entry with that
         /// name is affected by the procedure.
         /// </summary>
-        public bool DeleteManulScript(string journalname)
+        public bool DeleteManuscript(string journalname)
         {
             using (SqlConnection con = new SqlConnection(_connectionString))
             {
@@ -305,7 +305,7 @@ namespace Jalronor.PeerReview.Database.Repositories
 
 
         }
-        public bool DeleteConfrence(string ManuaScriptId, string Confrence)
+        public bool DeleteConference(string ManuscriptId, string Conference)
         {
             using (SqlConnection con = new SqlConnection(_connectionString))
             {
@@ -313,8 +313,8 @@ namespace Jalronor.PeerReview.Database.Repositories
                 using (SqlCommand cmd = new SqlCommand("spDeleteConfrence", con))
                 {
                     cmd.CommandType = CommandType.StoredProcedure;
-                    cmd.Parameters.AddWithValue("@ManualScriptId", ManuaScriptId);
-                    cmd.Parameters.AddWithValue("@ConferenceTitle", Confrence);
+                    cmd.Parameters.AddWithValue("@ManualScriptId", ManuscriptId);
+                    cmd.Parameters.AddWithValue("@ConferenceTitle", Conference);
                     try
                     {
                         cmd.ExecuteNonQuery();
