@@ -31,14 +31,14 @@ namespace Jalronor.PeerReview.Database.Repositories
                         {
                             list.Add(new AutoManualScript
                             {
-                                Title = Convert.ToString(reader["Title"] == DBNull.Value ? null : reader["Title"].ToString()),
-                                Contributors = Convert.ToString(reader["Contributors"] == DBNull.Value ? null : reader["Contributors"].ToString()),
-                                Sources = Convert.ToString(reader["Sources"] == DBNull.Value ? null : reader["Sources"].ToString()),
-                                LastModified = Convert.ToString(reader["LastModified"] == DBNull.Value ? null : reader["LastModified"].ToString()),
-                                AddedDatge = Convert.ToString(reader["AddedDatge"] == DBNull.Value ? null : reader["AddedDatge"].ToString()),
-                                DOI = Convert.ToString(reader["DOI"] == DBNull.Value ? null : reader["DOI"].ToString()),
-                                Types = Convert.ToString(reader["Typess"] == DBNull.Value ? null : reader["Typess"].ToString()),
-                                Years = Convert.ToString(reader["Years"] == DBNull.Value ? null : reader["Years"].ToString()),
+                                Title = reader["Title"] == DBNull.Value ? null : reader["Title"].ToString(),
+                                Contributors = reader["Contributors"] == DBNull.Value ? null : reader["Contributors"].ToString(),
+                                Sources = reader["Sources"] == DBNull.Value ? null : reader["Sources"].ToString(),
+                                LastModified = reader["LastModified"] == DBNull.Value ? null : reader["LastModified"].ToString(),
+                                AddedDatge = reader["AddedDatge"] == DBNull.Value ? null : reader["AddedDatge"].ToString(),
+                                DOI = reader["DOI"] == DBNull.Value ? null : reader["DOI"].ToString(),
+                                Types = reader["Typess"] == DBNull.Value ? null : reader["Typess"].ToString(),
+                                Years = reader["Years"] == DBNull.Value ? null : reader["Years"].ToString(),
 
                             });
 
@@ -67,11 +67,11 @@ namespace Jalronor.PeerReview.Database.Repositories
                         {
                             list.Add(new AutoPeerReview
                             {
-                                ReviewType = Convert.ToString(reader["ReviewType"] == DBNull.Value ? null : reader["ReviewType"].ToString()),
-                                Sources = Convert.ToString(reader["Sources"] == DBNull.Value ? null : reader["Sources"].ToString()),
-                                Org = Convert.ToString(reader["Org"] == DBNull.Value ? null : reader["Org"].ToString()),
-                                ReviewId = Convert.ToString(reader["ReviewId"] == DBNull.Value ? null : reader["ReviewId"].ToString()),
-                                CompletionDate = Convert.ToString(reader["CompletionDate"] == DBNull.Value ? null : reader["CompletionDate"].ToString()),
+                                ReviewType = reader["ReviewType"] == DBNull.Value ? null : reader["ReviewType"].ToString(),
+                                Sources = reader["Sources"] == DBNull.Value ? null : reader["Sources"].ToString(),
+                                Org = reader["Org"] == DBNull.Value ? null : reader["Org"].ToString(),
+                                ReviewId = reader["ReviewId"] == DBNull.Value ? null : reader["ReviewId"].ToString(),
+                                CompletionDate = reader["CompletionDate"] == DBNull.Value ? null : reader["CompletionDate"].ToString(),
                             });
 
                         }
@@ -100,14 +100,14 @@ namespace Jalronor.PeerReview.Database.Repositories
                         {
                             list.Add(new AutoManualScript
                             {
-                                Title = Convert.ToString(reader["Title"] == DBNull.Value ? null : reader["Title"].ToString()),
-                                Contributors = Convert.ToString(reader["Contributors"] == DBNull.Value ? null : reader["Contributors"].ToString()),
-                                Sources = Convert.ToString(reader["Sources"] == DBNull.Value ? null : reader["Sources"].ToString()),
-                                LastModified = Convert.ToString(reader["LastModified"] == DBNull.Value ? null : reader["LastModified"].ToString()),
-                                AddedDatge = Convert.ToString(reader["AddedDatge"] == DBNull.Value ? null : reader["AddedDatge"].ToString()),
-                                DOI = Convert.ToString(reader["DOI"] == DBNull.Value ? null : reader["DOI"].ToString()),
-                                Types = Convert.ToString(reader["Typess"] == DBNull.Value ? null : reader["Typess"].ToString()),
-                                Years = Convert.ToString(reader["Years"] == DBNull.Value ? null : reader["Years"].ToString()),
+                                Title = reader["Title"] == DBNull.Value ? null : reader["Title"].ToString(),
+                                Contributors = reader["Contributors"] == DBNull.Value ? null : reader["Contributors"].ToString(),
+                                Sources = reader["Sources"] == DBNull.Value ? null : reader["Sources"].ToString(),
+                                LastModified = reader["LastModified"] == DBNull.Value ? null : reader["LastModified"].ToString(),
+                                AddedDatge = reader["AddedDatge"] == DBNull.Value ? null : reader["AddedDatge"].ToString(),
+                                DOI = reader["DOI"] == DBNull.Value ? null : reader["DOI"].ToString(),
+                                Types = reader["Typess"] == DBNull.Value ? null : reader["Typess"].ToString(),
+                                Years = reader["Years"] == DBNull.Value ? null : reader["Years"].ToString(),
                             });
 
                         }
@@ -135,14 +135,14 @@ namespace Jalronor.PeerReview.Database.Repositories
                         {
                             list.Add(new AutoManualScript
                             {
-                                Title = Convert.ToString(reader["Title"] == DBNull.Value ? null : reader["Title"].ToString()),
-                                Contributors = Convert.ToString(reader["Contributors"] == DBNull.Value ? null : reader["Contributors"].ToString()),
-                                Sources = Convert.ToString(reader["Sources"] == DBNull.Value ? null : reader["Sources"].ToString()),
-                                LastModified = Convert.ToString(reader["LastModified"] == DBNull.Value ? null : reader["LastModified"].ToString()),
-                                AddedDatge = Convert.ToString(reader["AddedDatge"] == DBNull.Value ? null : reader["AddedDatge"].ToString()),
-                                DOI = Convert.ToString(reader["DOI"] == DBNull.Value ? null : reader["DOI"].ToString()),
-                                Types = Convert.ToString(reader["Typess"] == DBNull.Value ? null : reader["Typess"].ToString()),
-                                Years = Convert.ToString(reader["Years"] == DBNull.Value ? null : reader["Years"].ToString()),
+                                Title = reader["Title"] == DBNull.Value ? null : reader["Title"].ToString(),
+                                Contributors = reader["Contributors"] == DBNull.Value ? null : reader["Contributors"].ToString(),
+                                Sources = reader["Sources"] == DBNull.Value ? null : reader["Sources"].ToString(),
+                                LastModified = reader["LastModified"] == DBNull.Value ? null : reader["LastModified"].ToString(),
+                                AddedDatge = reader["AddedDatge"] == DBNull.Value ? null : reader["AddedDatge"].ToString(),
+                                DOI = reader["DOI"] == DBNull.Value ? null : reader["DOI"].ToString(),
+                                Types = reader["Typess"] == DBNull.Value ? null : reader["Typess"].ToString(),
+                                Years = reader["Years"] == DBNull.Value ? null : reader["Years"].ToString(),
                             });
                         }
                     }

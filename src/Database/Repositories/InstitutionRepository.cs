@@ -64,13 +64,13 @@ namespace Jalronor.PeerReview.Database.Repositories
                         while (reader.Read())
                         {
                             // Map the data from the data reader to the Institution object
-                            institution.DepartmentName = Convert.ToString(reader["DepartmentName"] != DBNull.Value ? reader["DepartmentName"].ToString() : null);
-                            institution.InstitutionName = Convert.ToString(reader["InstitutionName"] != DBNull.Value ? reader["InstitutionName"].ToString() : null);
-                            institution.Address = Convert.ToString(reader["Address"] != DBNull.Value ? reader["Address"].ToString() : null);
-                            institution.State = Convert.ToString(reader["State"] != DBNull.Value ? reader["State"].ToString() : null);
-                            institution.City = Convert.ToString(reader["City"] != DBNull.Value ? reader["City"].ToString() : null);
-                            institution.Country = Convert.ToString(reader["Country"] != DBNull.Value ? reader["Country"].ToString() : null);
-                            institution.PostalCode = Convert.ToString(reader["PostalCode"] != DBNull.Value ? reader["PostalCode"].ToString() : null);
+                            institution.DepartmentName = reader["DepartmentName"] != DBNull.Value ? reader["DepartmentName"].ToString() : null;
+                            institution.InstitutionName = reader["InstitutionName"] != DBNull.Value ? reader["InstitutionName"].ToString() : null;
+                            institution.Address = reader["Address"] != DBNull.Value ? reader["Address"].ToString() : null;
+                            institution.State = reader["State"] != DBNull.Value ? reader["State"].ToString() : null;
+                            institution.City = reader["City"] != DBNull.Value ? reader["City"].ToString() : null;
+                            institution.Country = reader["Country"] != DBNull.Value ? reader["Country"].ToString() : null;
+                            institution.PostalCode = reader["PostalCode"] != DBNull.Value ? reader["PostalCode"].ToString() : null;
                             institution.IscheckBox = Convert.ToBoolean(reader["IsCheckBox"] == DBNull.Value ? false : reader["IsCheckBox"]);
 
                         }
