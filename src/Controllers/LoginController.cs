@@ -41,8 +41,7 @@ namespace Jalronor.PeerReview.Controllers
         [HttpPost("ValidateData")]
         public IActionResult ValidateData(string EmailId, [FromForm] string Password)
         {
-            var response = new object();
-            response = _repository.ValidateData(EmailId, Password);
+            var response = _repository.ValidateData(EmailId, Password);
             return Ok(response);
         }
         [HttpPost("InsertLoginEntry")]

@@ -34,7 +34,7 @@ namespace Jalronor.PeerReview.Database.Repositories
                     cmd.Parameters.AddWithValue("@IsCheckBox", institution.IscheckBox);
                     try
                     {
-                        object result = cmd.ExecuteScalar();
+                        cmd.ExecuteScalar();
                         return true;
                     }
                     catch (SqlException sqlEx)

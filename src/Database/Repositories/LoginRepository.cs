@@ -82,8 +82,6 @@ namespace Jalronor.PeerReview.Database.Repositories
 
         public object ValidateData(string EmailId, string Password)
         {
-            object resp;
-            UserInfo user = new UserInfo();
             DataValidation data = new DataValidation();
             int status = 3;
             using (SqlConnection conn = new SqlConnection(_connectionString))
@@ -101,16 +99,12 @@ namespace Jalronor.PeerReview.Database.Repositories
                         status = Convert.ToInt32(reader["StatusCode"] == DBNull.Value ? 0 : reader["StatusCode"]);
                         if (status == 0)
                         {
-                            resp = false;
-
-                            return resp;
+                            return false;
                         }
 
                         if (status == 1)
                         {
-                            resp = true;
-
-                            return resp;
+                            return true;
                         }
 
                         data.FirstName = Convert.ToString(reader["FirstName"] == DBNull.Value ? string.Empty : reader["FirstName"]);
@@ -130,7 +124,6 @@ namespace Jalronor.PeerReview.Database.Repositories
 
         public bool InsertLoginEntry(string Username, string Password)
         {
-            string status = string.Empty;
             using (SqlConnection conn = new SqlConnection(_connectionString))
             {
                 conn.Open();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalronor.PeerReview.Database.Model;
 using Microsoft.Data.SqlClient;
-using DatabaseModel = Jalronor.PeerReview.Database.Model;
 
 namespace Jalronor.PeerReview.Database.Repositories
 {
@@ -23,7 +22,7 @@ namespace Jalronor.PeerReview.Database.Repositories
         /// Returns false instead of throwing when the procedure fails; the exception message goes
         /// only to the console.
         /// </summary>
-        public bool InsertPublication(DatabaseModel.Publication publication)
+        public bool InsertPublication(Publication publication)
         {
             using (SqlConnection connection = new SqlConnection(_connectionString))
             {
