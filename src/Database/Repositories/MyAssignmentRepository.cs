@@ -1,5 +1,5 @@
 using Jalronor.PeerReview.Database.Model;
-using Microsoft.Data.SqlClient; // ✅ Microsoft's SQL Client
+using Microsoft.Data.SqlClient;
 using System;
 using System.Collections.Generic;
 
